@@ -74,7 +74,7 @@ public class AudioListener : Entity
         }
     }
 
-    private void onStartLevelStartScreenBackgroundMusic()
+    private void OnStartLevelStartScreenBackgroundMusic()
     {
         if (isEnabled()) {
             levelStartScreenBackground.Play();
