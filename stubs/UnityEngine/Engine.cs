@@ -294,7 +294,7 @@ namespace UnityEngine
             found = new List<FieldInfo>();
             for (var t = type; t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType) {
                 foreach (var field in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) {
-                    if ((field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), false)) found.Add(field);
+                    if ((field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute), false)) || field.IsDefined(typeof(SerializeField), false)) found.Add(field);
                 }
             }
             return serializedFields[type] = found;
