@@ -46,7 +46,7 @@ public static class GridGenerator
             int bx = x % 2 == 0 ? x + 1 : x;
             int by = x % 2 == 0 ? y : y + 1;
 
-            if (CountOpenSides(grid, wall, ax, ay) > 2 && CountOpenSides(grid, wall, bx, by) > 2) {
+            if (CountOpenSides(wall, ax, ay) > 2 && CountOpenSides(wall, bx, by) > 2) {
                 wall[x, y] = true;
 
                 if (!IsConnected(grid, wall)) {
@@ -84,7 +84,7 @@ public static class GridGenerator
         return grid.tiles[x * grid.height + y];
     }
 
-    private static int CountOpenSides(SDGrid grid, bool[,] wall, int x, int y)
+    private static int CountOpenSides(bool[,] wall, int x, int y)
     {
         int count = 0;
 
@@ -176,7 +176,7 @@ public static class GridGenerator
         foreach (var tile in grid.tiles) {
             if (!wall[tile.x, tile.y]) {
                 bool straight = wall[tile.x, tile.y + 1] == wall[tile.x, tile.y - 1] && wall[tile.x - 1, tile.y] == wall[tile.x + 1, tile.y];
-                tile.SetIntersection(CountOpenSides(grid, wall, tile.x, tile.y) != 2 || !straight);
+                tile.SetIntersection(CountOpenSides(wall, tile.x, tile.y) != 2 || !straight);
             }
         }
 
