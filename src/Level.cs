@@ -249,12 +249,11 @@ public class Level : Entity
         loadingScreen.SetProgress(0.9f);
         yield return null;
 
-        // When the level has no enemies, the list from the previous level is left as it is, and
-        // its entries are already destroyed.
+        // A new list for each level, also one with no enemies, so respawned enemies can be added.
+        enemies = new List<Enemy>();
         if (levelSD.enemies.Count > 0)
         {
 
-            enemies = new List<Enemy>();
             foreach (SDEnemy enemySD in levelSD.enemies)
             {
 

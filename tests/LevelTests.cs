@@ -123,10 +123,14 @@ public class LevelTests
         Assert.All(block.tiles, t => Assert.True(t.GetComponentsInChildren<Transform>(true).Single(c => c.name == "FullyExploredTile").gameObject.activeSelf));
     }
 
-    [Fact]
-    public void CompletedBlocksBringEnemiesBackAtFreeCornersWhereTheLevelSaysSo()
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void CompletedBlocksBringEnemiesBackAtFreeCornersWhereTheLevelSaysSo(bool levelHasEnemies)
     {
         Play.Start(5, 4);
+        // The first level of the run, with no enemies of its own
+        if (!levelHasEnemies) ((System.Collections.Generic.List<SDLevel>)typeof(Level).GetField("levelListSD", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Play.Find<Level>()))[4].enemies.Clear();
         Play.LoadLevel(4);
         Play.StartLevel();
         int enemies = Play.FindAll<Enemy>().Length;
