@@ -30,19 +30,18 @@ public class EnemyFractured : Entity
 
         float t = 0;
 
-        // t grows once per child per frame, so the shrink ends faster when there are more pieces.
+        // t grows once per frame, so all pieces shrink together over one second.
         while (t < 1f) {
             for (int i = 0; i < pieces.transform.childCount; i++) {
                 pieces.transform.GetChild(i).localScale = new Vector3(1f - t, 1f - t, 1f - t);
-                
-                t += Time.deltaTime;
-
-                yield return null;
             }
+                
+            t += Time.deltaTime;
+
+            yield return null;
         }
 
-        // Forces every piece to zero scale, because the loop above can exit before reaching the
-        // last ones.
+        // Forces every piece to zero scale, because the loop above ends just short of it.
         for (int i = 0; i < pieces.transform.childCount; i++) {
             pieces.transform.GetChild(i).localScale = Vector3.zero;
 

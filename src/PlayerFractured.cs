@@ -27,17 +27,15 @@ public class PlayerFractured : Entity
         float t = 0f;
         while (t < 1f)
         {
-            // t advances once per child per frame, so children shrink one at a time and the
-            // sequence ends as soon as t reaches 1.
+            // t advances once per frame, so all children shrink together until t reaches 1.
             for (int i = 0; i < pieces.transform.childCount; i++)
             {
                 pieces.transform.GetChild(i).localScale = new Vector3(1f - t, 1f - t, 1f - t);
-                t += Time.deltaTime;
-                yield return null;
             }
+            t += Time.deltaTime;
+            yield return null;
         }
-        // Snaps every piece to zero scale, since the loop above can stop with some pieces only
-        // partly shrunk.
+        // Snaps every piece to zero scale, since the loop above stops with them just short of it.
         for (int i = 0; i < pieces.transform.childCount; i++)
         {
             pieces.transform.GetChild(i).localScale = Vector3.zero;
