@@ -156,8 +156,8 @@ public class SmallBlock : Entity
             if (!alreadyExplored)
             {
                 transform.position = Vector3.Lerp(startPosition, targetPosition, t);
-                t += 2.0f * Time.deltaTime;
             }
+            t += 2.0f * Time.deltaTime;
             yield return null;
         }
 
