@@ -35,7 +35,7 @@ public class EnemyFractured : Entity
             for (int i = 0; i < pieces.transform.childCount; i++) {
                 pieces.transform.GetChild(i).localScale = new Vector3(1f - t, 1f - t, 1f - t);
             }
-                
+
             t += Time.deltaTime;
 
             yield return null;
@@ -44,9 +44,9 @@ public class EnemyFractured : Entity
         // Forces every piece to zero scale, because the loop above ends just short of it.
         for (int i = 0; i < pieces.transform.childCount; i++) {
             pieces.transform.GetChild(i).localScale = Vector3.zero;
-
-            yield return null;    
         }
+
+        yield return null;
 
         Destroy(gameObject);
     }

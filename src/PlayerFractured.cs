@@ -39,8 +39,8 @@ public class PlayerFractured : Entity
         for (int i = 0; i < pieces.transform.childCount; i++)
         {
             pieces.transform.GetChild(i).localScale = Vector3.zero;
-            yield return null;
         }
+        yield return null;
         Destroy(this.gameObject);
     }
 }
