@@ -14,8 +14,7 @@ public class GameEventManager : MonoBehaviour
     public GameEvent onUserInputWait;
     public GameEvent onContinuePress;
     public GameEvent onCancelLevelPress;
-    // Spelled as its callers spell it; the event asset is named OnFullExploration, like its handlers.
-    public GameEvent onFullExporation;
+    public GameEvent onFullExploration;
     public GameEvent onTimeIsUp;
     public GameEvent onEatenByEnemy;
     public GameEvent onEnemyDestroy;

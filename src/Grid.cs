@@ -114,7 +114,7 @@ public class Grid : Entity
                 levelSD.exploration = (int)((float)levelSD.exploredBlockAmount / (float)levelSD.totalBlockAmount * 100f);
 
                 if (levelSD.exploration == 100) {                    
-                    gameEventManager.onFullExporation.Raise();
+                    gameEventManager.onFullExploration.Raise();
                     
                     // Stops all further checks; the event is raised only once.
                     isFullExplored = true;
