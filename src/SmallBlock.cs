@@ -118,7 +118,7 @@ public class SmallBlock : Entity
         bool saveExplored = this.explored;
 
         this.explored = explored;
-        StartCoroutine(FullyEploredProcess(saveExplored, delay));
+        StartCoroutine(FullyExploredProcess(saveExplored, delay));
     }
 
     /// <summary>
@@ -188,7 +188,7 @@ public class SmallBlock : Entity
         }
     }
 
-    private IEnumerator FullyEploredProcess(bool alreadyExplored, float delay)
+    private IEnumerator FullyExploredProcess(bool alreadyExplored, float delay)
     {
         float t = 0.0f;
 
