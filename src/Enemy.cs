@@ -110,8 +110,8 @@ public class Enemy : Entity
         if (isAlive && Level.IS_RUNNING) {
             if (target != null) {
                 // Direction only on the XZ plane; height is left untouched.
-                Vector3 selfPos = new Vector3(target.transform.position.x - transform.position.x, 0f, target.transform.position.z - transform.position.z).normalized;
-                rigidBody.MovePosition(transform.position + selfPos * Time.fixedDeltaTime * SPEED);
+                Vector3 direction = new Vector3(target.transform.position.x - transform.position.x, 0f, target.transform.position.z - transform.position.z).normalized;
+                rigidBody.MovePosition(transform.position + direction * Time.fixedDeltaTime * SPEED);
             }
         }
     }
