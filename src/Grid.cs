@@ -111,7 +111,7 @@ public class Grid : Entity
 
                 // Integer percentage truncates, so 100 is reached only when every block is
                 // explored; a zero total gives an undefined float and never reaches 100.
-                levelSD.exploration = (int)((float)levelSD.exploredBlockAmount / (float)levelSD.totalBlockAmount * 100f);
+                levelSD.exploration = (int)((float)levelSD.exploredBlockAmount / levelSD.totalBlockAmount * 100f);
 
                 if (levelSD.exploration == 100) {                    
                     gameEventManager.onFullExploration.Raise();
