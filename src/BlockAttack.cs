@@ -67,11 +67,8 @@ public class BlockAttack : MonoBehaviour
 
     private IEnumerator AttackProcess(float delay, GameObject block, float maxHeight)
     {
-        float rSpeedModifier = 0f;
-
         float t = 0;
         float rDelay = Random.Range(-0.2f, 0.5f);
-        float rAttackDelay = 0f;
         Random.Range(0f, 0.2f);
 
         Vector3 initPosition = block.transform.position;
@@ -79,13 +76,13 @@ public class BlockAttack : MonoBehaviour
         Vector3 startPosition = initPosition;
         Vector3 targetPosition = new Vector3(block.transform.position.x, block.transform.position.y + maxHeight, block.transform.position.z);
 
-        yield return new WaitForSeconds(delay + rAttackDelay);
+        yield return new WaitForSeconds(delay);
 
         // Up and down each last about 1/6 s, since t advances 6 per second.
         while (t < 1) {
             block.transform.position = Vector3.Lerp(startPosition, targetPosition, t);
 
-            t += (6f + rSpeedModifier) * Time.deltaTime;
+            t += 6f * Time.deltaTime;
             yield return null;
         }
 
@@ -99,7 +96,7 @@ public class BlockAttack : MonoBehaviour
 
         while (t < 1) {
             block.transform.position = Vector3.Lerp(startPosition, targetPosition, t);
-            t += (6f + rSpeedModifier) * Time.deltaTime;
+            t += 6f * Time.deltaTime;
             yield return null;
         }
 
