@@ -225,12 +225,12 @@ public class Player : Entity
 
     private IEnumerator resetAttackState()
     {
-        yield return new WaitForSeconds(1f / 2f);
+        yield return new WaitForSeconds(0.5f);
         isAttacking = false;
     }
     #endregion block attack system
 
-    #region “death” process
+    #region death process
 
     private void Death()
     {
@@ -243,7 +243,7 @@ public class Player : Entity
         animator.SetTrigger("death");
         // Waits 1.5 seconds for the death animation before swapping in the fractured model and
         // destroying this object.
-        yield return new WaitForSeconds(3f / 2f);
+        yield return new WaitForSeconds(1.5f);
         gameEventManager.onPlayerDestroy.Raise();
         Instantiate(playerFracturedPrefab, this.transform.position, Quaternion.identity);
         Destroy(this.gameObject);
